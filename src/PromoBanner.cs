@@ -87,7 +87,15 @@ public class PromoBanner : MonoBehaviour
 			}
 			else
 			{
-				ReadXML ( loader.text );
+				// A list that does not parse ends the loading like a failed download.
+				try
+				{
+					ReadXML ( loader.text );
+				}
+				catch (System.Exception ex)
+				{
+					Debug.LogError ("Error in ReadXML: " + ex.Message);
+				}
 
 				bool ready = true;
 				// info stays null when every game was skipped, hidden, already shown or failed to

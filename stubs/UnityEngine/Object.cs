@@ -95,7 +95,14 @@ namespace UnityEngine
 
 		internal void Step(Coroutine c)
 		{
-			if (!c.routine.MoveNext()) {
+			bool more;
+			try {
+				more = c.routine.MoveNext();
+			} catch (Exception e) {
+				Debug.LogError(e);
+				more = false;
+			}
+			if (!more) {
 				routines.Remove(c);
 				return;
 			}
