@@ -729,18 +729,18 @@ public class GameGUI : MonoBehaviour {
         {
             needShowStatistics = false;
         }
-        if (!PluginManager.Instance.IsNeedConnect())
+        if (!GPServicesHelper.Instance.IsNeedConnect())
         {
             GUILayout.Space(padding / 2);
             if (GUILayout.Button(L._("leaderboard"), GUILayout.Height(CNB), GUILayout.ExpandWidth(true)))
             {
-                PluginManager.Instance.ShowLeaderboards(string.Empty);
+                GPServicesHelper.Instance.ShowLeaderboards(string.Empty);
             }
 
             GUILayout.Space(padding / 2);
             if (GUILayout.Button(L._("show_achievements"), GUILayout.Height(CNB), GUILayout.ExpandWidth(true)))
             {
-                PluginManager.Instance.ShowAchievements();
+                GPServicesHelper.Instance.ShowAchievements();
             }
         }
         GUILayout.EndHorizontal();
@@ -1258,9 +1258,9 @@ public class GameGUI : MonoBehaviour {
             engine.Save();
             // Casting to int wraps when a counter goes past int.MaxValue, so very large totals are
             // not reported as they are.
-            PluginManager.Instance.ReportScore("LEADERBOARD_TAPS_ID", (int)engine.TapsCounter);
-            PluginManager.Instance.ReportScore("LEADERBOARD_BUILDINGS_ID", (int)engine.BuildingsSumm);
-            PluginManager.Instance.ReportScore("LEADERBOARD_COOKIE_SCORE_ID", (int)engine.CookieScore);
+            GPServicesHelper.Instance.ReportScore("LEADERBOARD_TAPS_ID", (int)engine.TapsCounter);
+            GPServicesHelper.Instance.ReportScore("LEADERBOARD_BUILDINGS_ID", (int)engine.BuildingsSumm);
+            GPServicesHelper.Instance.ReportScore("LEADERBOARD_COOKIE_SCORE_ID", (int)engine.CookieScore);
         }
     }
 

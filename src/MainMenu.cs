@@ -224,16 +224,16 @@ public class MainMenu : MonoBehaviour {
 			GUILayout.Space(buttonSize * 0.1f);
 			// Shows a sign-in button until Play Games is connected, and the leaderboard button
 			// after.
-			if (PluginManager.Instance.IsNeedConnect()) {
+			if (GPServicesHelper.Instance.IsNeedConnect()) {
 				GUIStyle style = new GUIStyle("menu_button.H1");
 				int size = (int)(Screen.width * 0.02f);
 				style.padding = new RectOffset(size, size, 0, 0);
 
 				if (GUILayout.Button(new GUIContent(L._("google_play_service"), Resources.Load("Textures/play_games_logo") as Texture2D), style, GUILayout.Height(buttonSize))) {
-					PlayGameServices.authenticate();
+					GPServicesHelper.Instance.Authenticate();
 				}
 			} else if (GUILayout.Button(L._("leaderboard"), "menu_button.H1", GUILayout.Height(buttonSize))) {
-				PluginManager.Instance.ShowLeaderboards(string.Empty);
+				GPServicesHelper.Instance.ShowLeaderboards(string.Empty);
 			}
 			GUI.enabled = true;
 			GUILayout.FlexibleSpace();
