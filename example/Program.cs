@@ -16,6 +16,7 @@ public static class Program
 	{
 		Host.Scene("MainMenu", typeof(MainMenu));
 		Host.Scene("game", typeof(TouchHelper), typeof(GameGUI));
+		Host.Scene("GameBrowser", typeof(GameBrowser));
 	}
 
 	static void Main(string[] args)
