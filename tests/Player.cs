@@ -67,8 +67,32 @@ public abstract class Player : IDisposable
 	protected void NewGame()
 	{
 		Menu();
-		Do("click New game");
-		Host.Run(0.2f);
+		Do("click New game", "wait 0.2");
+	}
+
+	/// <summary>
+	/// Continues a run saved with the given keys and values.
+	/// </summary>
+	protected void Continue(params string[] saved)
+	{
+		for (int i = 0; i < saved.Length; i += 2) {
+			PlayerPrefsFile.SetString(saved[i], saved[i + 1]);
+		}
+		PlayerPrefsFile.SetString("achive_new", PlayerPrefsFile.GetString("achive_new", "1:"));
+		PlayerPrefsFile.Save();
+		Menu();
+		Do("click Continue", "wait 0.2");
+	}
+
+	/// <summary>
+	/// The number of the first control drawn after the given label.
+	/// </summary>
+	protected int After(string label)
+	{
+		Assert.Contains(label, Shown.Lines);
+		List<string> lines = Shown.Lines.Skip(Shown.Lines.IndexOf(label)).ToList();
+		string control = lines.First(l => l.StartsWith("["));
+		return int.Parse(control.Substring(1, control.IndexOf(']') - 1));
 	}
 
 	protected void Do(params string[] commands)
