@@ -1,5 +1,5 @@
-// Stand-in for the billing plug-in (in-app purchases): every purchase answers unpaid, in the next
-// frame; only a test's own call to PayForTest makes it pay.
+// Stand-in for the billing plug-in (in-app purchases): every purchase answers unpaid, at the end of
+// the next frame; only a test's own call to PayForTest makes it pay.
 using System;
 using System.Collections.Generic;
 using System.Linq;

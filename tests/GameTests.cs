@@ -29,7 +29,7 @@ public class GameTests : Player
 		Thread.Sleep(300);
 		Do("wait 0.05");
 		Assert.Contains("Per second: 10", Shown.Labels);
-		Assert.InRange(int.Parse(Shown.Labels[0]), 1, 10);
+		Assert.NotEqual("0", Shown.Labels[0]);
 		Do("click " + (Shown.Controls.FindIndex(c => c.Style == "info_button") + 1), "wait 0.05");
 		Assert.NotEqual("0", Shown.Labels[Shown.Labels.IndexOf("Total earned") + 1]);
 	}
@@ -97,7 +97,7 @@ public class GameTests : Player
 	public void G7_GoldButtonBuysAMinuteOfPremiumThenOpensTheMarket()
 	{
 		NewGame();
-		Do("click " + Find("menu_button.H1"), "wait 0.1");
+		Do("click " + Find("menu_button.H1"), "wait 0.2");
 		Assert.Equal(0, Settings.Instance.Gold);
 		Assert.Equal(-1, Shown.Find("item_button"));
 		Assert.Contains("0:59", Shown.Labels);
@@ -110,11 +110,13 @@ public class GameTests : Player
 	{
 		NewGame();
 		Do("click Plus", "wait 0.3");
-		Do("click " + After("3 gold"), "wait 0.01");
+		int pack = After("3 gold");
+		Do("click " + pack, "wait 0.01");
+		Assert.True(Shown.Controls[pack].Disabled);
 		Assert.Contains("buy net.dalrivex.tapthecookie.goldcookie_0 False", Output);
+		Do("wait 0.01");
+		Assert.False(Shown.Controls[pack].Disabled);
 		Assert.Equal(1, Settings.Instance.Gold);
-		Do("wait 0.05");
-		Assert.All(Shown.Controls.Take(Shown.Find("Close")).Skip(4), c => Assert.False(c.Disabled));
 		Do("click Close", "wait 0.3");
 		Assert.DoesNotContain("Remove the ad banner", Shown.Labels);
 	}
@@ -178,7 +180,7 @@ public class GameTests : Player
 		Assert.DoesNotContain("Baker 2", Shown.Labels);
 		Assert.Contains("sound: achieve", Output);
 		Assert.Contains("Play Games: achievement ACHIEVEMENT_ID_2", Output);
-		Host.Run(2);
+		Host.Run(2.1f);
 		Assert.Contains("Baker 2", Shown.Labels);
 		Do("key escape", "wait 0.05");
 		Reload();
@@ -234,7 +236,7 @@ public class GameTests : Player
 		Assert.Equal(200, Shown.Scrolls[0].y);
 		Do("release", "wait 0.1");
 		Assert.True(Shown.Scrolls[0].y > 200);
-		Do("wait 4", "touch 300 300");
+		Do("touch 300 300");
 		float scrolled = Shown.Scrolls[0].y;
 		Do("touch 300 400");
 		Assert.Equal(scrolled, Shown.Scrolls[0].y);

@@ -83,9 +83,8 @@ namespace UnityEngine
 			Time.deltaTime = deltaTime;
 			escapeDown = escapePending;
 			escapePending = false;
-			List<Action> actions = nextFrame;
+			List<Action> due = nextFrame;
 			nextFrame = new List<Action>();
-			actions.ForEach(a => a());
 			if (pendingScene != null) {
 				string name = pendingScene;
 				pendingScene = null;
@@ -120,6 +119,7 @@ namespace UnityEngine
 				Send(b, "OnGUI");
 			}
 			Shown = drawing;
+			due.ForEach(a => a());
 			click = -1;
 			escapeDown = false;
 			for (int i = 0; i < fingers.Count; i++) {
