@@ -144,4 +144,22 @@ public class RulesTests : Player
 		Assert.Equal(double.MaxValue, SafeDouble.Mul(1e300, 1e300));
 		Assert.Equal(6, SafeDouble.Mul(2, 3));
 	}
+
+	[Fact]
+	public void NumbersAboveAMillionAreShortened()
+	{
+		L.Init("english");
+		Assert.Equal("1000000", GUIPlus.NumericalToHumanity(1e6));
+		Assert.Equal("12.35 million", GUIPlus.NumericalToHumanity(12345678));
+		Assert.Equal("1.00 * 10^48", GUIPlus.NumericalToHumanity(1e48));
+	}
+
+	[Fact]
+	public void AnUnknownLocaleFallsBackToEnglishAndAMissingKeyShowsItself()
+	{
+		L.Init("klingon");
+		Assert.Equal("english", L.Localization.CurrentLanguage);
+		Assert.Equal(new[] { "english", "russian" }, L.Localization.Locales);
+		Assert.Equal("#nothing#", L._("nothing"));
+	}
 }
