@@ -152,7 +152,10 @@ public class MenuTests : Player
 		PromoBanner.XmlPath = "example/promo.xml";
 		PlayerPrefsFile.SetInt("noad", 1);
 		Menu();
-		Do("click MoreGames", "wait 0.3");
+		Do("click MoreGames");
+		for (int i = 0; i < 100 && !Shown.Labels.Contains("Space Baker"); i++) {
+			Do("wait 0.02");
+		}
 		Assert.Equal(new[] { "Pizza Tapper", "Hidden Farm", "Space Baker" }, Shown.Labels.Where(l => !l.EndsWith("%")));
 		Do("click " + After("Pizza Tapper"));
 		Assert.Contains("OpenURL: market://details?id=example.pizza", Output);
