@@ -197,7 +197,7 @@ public class GameTests : Player
 		Assert.DoesNotContain("building_0", file);
 		Assert.Contains("<building_0>1</building_0>", Hystory.Decrypt(file));
 		Reload();
-		Do("click Continue", "wait 0.2");
+		Open("Continue");
 		Assert.Equal(new[] { "Rolling pin", "1" }, Shown.Labels.SkipWhile(l => l != "Rolling pin").Take(2));
 	}
 

@@ -53,7 +53,8 @@ public class MenuTests : Player
 		Do("key escape", "wait 0.05");
 		Assert.False(Host.Stopped);
 		Assert.DoesNotContain(L._("realy_start_new"), Shown.Labels);
-		Do("click New game", "wait 0.05", "click " + answer, "wait 0.2");
+		Do("click New game", "wait 0.05");
+		Open(answer);
 		Assert.Contains("Statistics", Shown.Controls.Select(c => c.Text));
 		Assert.Contains(score, Shown.Labels);
 	}
@@ -84,7 +85,8 @@ public class MenuTests : Player
 		Menu();
 		Do("click sound_button", "wait 0.05");
 		Assert.Contains("sound\t0", File.ReadAllText(Path.Combine(data, "playerprefs.txt")));
-		Do("click New game", "wait 0.2", "click item_button", "wait 0.05");
+		Open("New game");
+		Do("click item_button", "wait 0.05");
 		Assert.DoesNotContain("sound:", Output);
 	}
 

@@ -37,6 +37,8 @@ public abstract class Player : IDisposable
 		PromoBanner.XmlPath = Path.Combine(data, "none.xml");
 		File.WriteAllText(PromoBanner.XmlPath, "<root><games/></root>");
 		Console.SetOut(output);
+		// The game's 50 ms timer ticks on the thread pool, which a sleeping test must not starve.
+		ThreadPool.SetMinThreads(8, 8);
 		Host.Start(data);
 		Program.Scenes();
 	}
@@ -67,7 +69,18 @@ public abstract class Player : IDisposable
 	protected void NewGame()
 	{
 		Menu();
-		Do("click New game", "wait 0.2");
+		Open("New game");
+	}
+
+	/// <summary>
+	/// Clicks the control and runs frames until the game has loaded and drawn its screen.
+	/// </summary>
+	protected void Open(string control)
+	{
+		Do("click " + control, "wait 0.2");
+		for (int i = 0; i < 100 && Shown.Lines.Count == 0; i++) {
+			Do("wait 0.05");
+		}
 	}
 
 	/// <summary>
@@ -81,7 +94,7 @@ public abstract class Player : IDisposable
 		PlayerPrefsFile.SetString("achive_new", PlayerPrefsFile.GetString("achive_new", "1:"));
 		PlayerPrefsFile.Save();
 		Menu();
-		Do("click Continue", "wait 0.2");
+		Open("Continue");
 	}
 
 	/// <summary>
