@@ -429,9 +429,9 @@ public class Engine
             {
                 IsPremiumActive = true;
                 countTime = new TimeSpan(0,0,(int)PremTimeElapsed);
-                // The hours field is shown only above one hour; below that the display is minutes
+                // The hours field is shown from one hour up; below that the display is minutes
                 // and seconds.
-                if (countTime.TotalHours > 1)
+                if (countTime.TotalHours >= 1)
                 {
                     PremiumElapsed = string.Format("{0}:{1:00}:{2:00}", (int)countTime.TotalHours, countTime.Minutes, countTime.Seconds);
                 }

@@ -947,7 +947,7 @@ public class GameGUI : MonoBehaviour {
                 {
                     style.normal.textColor = Color.white;
                 }
-                GUILayout.Label(L._("upgrade_name_" + requUpg.Id) + ".");
+                GUILayout.Label(L._("upgrade_name_" + requUpg.Id) + ".", style);
             }
             else
             {

@@ -11,6 +11,6 @@ public class PopupAchieve
     public PopupAchieve(int achieveIndex)
 	{
 	    AchieveIndex = achieveIndex;
-        LifeTime = 2f;
+        LifeTime = 3f;
 	}
 }

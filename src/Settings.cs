@@ -104,9 +104,8 @@ public class Settings {
 	}
 
 	private string GetFacebookText(string messageText, string imgLink) {
-		// Format index 1 (the title) is passed but not placed in the string; GameLink fills both
-		// link and redirect_uri.
-		string linkText = string.Format("https://m.facebook.com/dialog/feed?app_id=YOUR_FACEBOOK_APP_ID&link={0}&redirect_uri={0}&description={2}&picture={3}", 
+		// GameLink fills both link and redirect_uri; the title goes in name.
+		string linkText = string.Format("https://m.facebook.com/dialog/feed?app_id=YOUR_FACEBOOK_APP_ID&link={0}&redirect_uri={0}&name={1}&description={2}&picture={3}", 
 			WWW.EscapeURL(GameLink), WWW.EscapeURL("Tap the Cookie"), WWW.EscapeURL(messageText), WWW.EscapeURL(imgLink));
 		return linkText;
 	}

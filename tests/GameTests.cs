@@ -180,7 +180,7 @@ public class GameTests : Player
 		Assert.DoesNotContain("Baker 2", Shown.Labels);
 		Assert.Contains("sound: achieve", Output);
 		Assert.Contains("Play Games: achievement ACHIEVEMENT_ID_2", Output);
-		Host.Run(2.1f);
+		Host.Run(3.1f);
 		Assert.Contains("Baker 2", Shown.Labels);
 		Do("key escape", "wait 0.05");
 		Reload();

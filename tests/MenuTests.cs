@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -98,6 +99,7 @@ public class MenuTests : Player
 		Assert.Contains("OpenURL: https://twitter.com/intent/tweet?text=", Output);
 		Assert.Contains("OpenURL: https://m.facebook.com/dialog/feed?", Output);
 		Assert.Contains("OpenURL: http://vk.com/share.php?url=", Output);
+		Assert.Contains("&name=" + Regex.Match(Output, "&title=([^&]+)&").Groups[1].Value + "&", Output);
 		Reload();
 		Assert.Equal(3, new[] { "sharedT", "sharedF", "sharedV" }.Sum(k => PlayerPrefsFile.GetInt(k, 0)));
 	}

@@ -93,9 +93,10 @@ public class RulesTests : Player
 	}
 
 	[Fact]
-	public void UltimateOnBuildingZeroRunsOut()
+	public void UltimateOnBuildingZeroRunsOutAndPremiumShowsHoursFromOneHour()
 	{
 		PlayerPrefsFile.SetString("building_0", "25");
+		PlayerPrefsFile.SetString("prem_time", "3600.5");
 		PlayerPrefsFile.SetInt("upgrade_5", (int)UpgradeStatus.Purchased);
 		PlayerPrefsFile.SetInt("upgrade_6", (int)UpgradeStatus.Opened);
 		PlayerPrefsFile.SetString("ult_0_time", "-1");
@@ -104,6 +105,7 @@ public class RulesTests : Player
 		Assert.Equal(23UL, engine.Buildings[0].Count);
 		Assert.Equal(UpgradeStatus.Opened, engine.AllUpgrades[5].Status);
 		Assert.Equal(UpgradeStatus.Closed, engine.AllUpgrades[6].Status);
+		Assert.Equal("1:00:00", engine.PremiumElapsed);
 	}
 
 	[Fact]
