@@ -254,6 +254,8 @@ public class Engine
                 var helpId = UnityEngine.Random.Range(0, this.Buildings.Count);
                 if (this.Buildings[helpId].Count > 0)
                     this.Buildings[helpId].Count--;
+                CalcBuildingSPS(this.Buildings[helpId]);
+                CalcTotalCost(this.Buildings[helpId]);
             }
             if (item.ApplyToBuildingId == 3)
             {
@@ -529,6 +531,8 @@ public class Engine
                     {
                         this.Buildings[0].Count -= decrease;
                     }
+                    CalcBuildingSPS(this.Buildings[0]);
+                    CalcTotalCost(this.Buildings[0]);
                     this.ultimateUpgrades[0].Status = UpgradeStatus.Opened;
                     this.releaseUpgrades[0].Status = UpgradeStatus.Closed;
                 }

@@ -103,6 +103,8 @@ public class RulesTests : Player
 		engine.Init();
 		engine.Tick(0.05f);
 		Assert.Equal(23UL, engine.Buildings[0].Count);
+		Assert.Equal(23, engine.Buildings[0].CurrentSPS);
+		Assert.Equal(15 * Math.Exp(23 * 0.13952147684), engine.Buildings[0].CurrentPrice, 6);
 		Assert.Equal(UpgradeStatus.Opened, engine.AllUpgrades[5].Status);
 		Assert.Equal(UpgradeStatus.Closed, engine.AllUpgrades[6].Status);
 		Assert.Equal("1:00:00", engine.PremiumElapsed);
