@@ -118,7 +118,7 @@ public class Localization
     public void SwitchToLocale(string language)
     {
         Debug.Log("Switching to locale " + language);
-        if (!locales.ContainsKey(language))
+        if (!locales.ContainsKey(language.ToLower()))
             throw new Exception("Locale `" + language + "` does not exists");
 
         LoadLocale(language);

@@ -78,6 +78,8 @@ public class MenuTests : Player
 		Assert.Contains("locale\trussian", File.ReadAllText(Path.Combine(data, "playerprefs.txt")));
 		Do("click english", "wait 0.05");
 		Assert.Equal("New game", Shown.Controls[Shown.Find("menu_button.H1")].Text);
+		L.Localization.SwitchToLocale("Russian");
+		Assert.Equal("russian", L.Localization.CurrentLanguage);
 	}
 
 	[Fact]
