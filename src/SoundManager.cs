@@ -68,14 +68,16 @@ public class SoundManager {
 			sources[sound] = sourceObject.AddComponent<AudioSource>();
 		}
 		
-		// A missing clip is cached as null after the warning, so later calls skip the return and
-		// pass null to PlayOneShot.
+		// A missing clip is cached as null after the warning, so later calls return without it.
 		if (!clips.ContainsKey(sound)) {
 			clips.Add(sound, Resources.Load("Sounds/" + sound) as AudioClip);
 			if (clips[sound] == null) {
 				Debug.LogWarning("Not found sound: " + sound);
 				return;
 			}
+		}
+		if (clips[sound] == null) {
+			return;
 		}
 		
 		if (sound == "tap") {
