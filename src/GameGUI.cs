@@ -33,7 +33,7 @@ public class GameGUI : MonoBehaviour {
     private Vector2 prewDrag;
     private Vector2 startDrag;
     private NumberFormatInfo nfi; // for replace Kilo to K
-    private bool command; // dragging
+    private bool touching; // a finger is down
     private Dictionary<int, Texture2D> AchievementIcons;
     private Dictionary<int, Texture2D> BuildingIcons;
     private Dictionary<int, Texture2D> BuildingBg;
@@ -209,14 +209,14 @@ public class GameGUI : MonoBehaviour {
 
     void OnTouchDown(Vector2 pos, int key)
     {
-        command = true;
+        touching = true;
         prewDrag = pos;
         startDrag = pos;
     }
 
     void OnTouchUp(Vector2 pos, int key)
     {
-        command = false;
+        touching = false;
     }
 
     void OnDrag(Vector2 pos, int key)
@@ -246,8 +246,8 @@ public class GameGUI : MonoBehaviour {
     void Update()
     {
         engine.Update();
-        // -1 is Unity's SleepTimeout.NeverSleep, so the screen stays on while this scene runs.
-        Screen.sleepTimeout = -1;
+        // The screen stays on while this scene runs.
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         // если есть ачивка отображаемая, то меняем время её отображения
         if (currentAchieveShow != null)
@@ -271,7 +271,7 @@ public class GameGUI : MonoBehaviour {
             SoundManager.Instance.Play("achieve");
         }
 
-        if (!command && needShowStatistics)
+        if (!touching && needShowStatistics)
         {
             // Inertia is applied only while no finger is down, so it never fights an active drag.
             float inertiaValue = TouchHelper.Instance.inertia.y * 5f;
@@ -442,10 +442,10 @@ public class GameGUI : MonoBehaviour {
             GUILayout.Label(row);
             GUILayout.FlexibleSpace();
             GUILayout.BeginHorizontal();
-            var imageSort = GUILayoutUtility.GetAspectRect(1, GUILayout.Width(imageSize));
+            var imageRect = GUILayoutUtility.GetAspectRect(1, GUILayout.Width(imageSize));
             if (AchievementIcons.ContainsKey(currentAchieveShow.AchieveIndex))
             {
-                GUI.DrawTexture(imageSort, AchievementIcons[currentAchieveShow.AchieveIndex], ScaleMode.StretchToFill);
+                GUI.DrawTexture(imageRect, AchievementIcons[currentAchieveShow.AchieveIndex], ScaleMode.StretchToFill);
             }
             GUILayout.Space(paddingX / 10);
             GUILayout.BeginVertical();
@@ -540,9 +540,6 @@ public class GameGUI : MonoBehaviour {
         var newStyle = new GUIStyle("box");
         newStyle.padding = new RectOffset();
 
-        var newStyle2 = new GUIStyle("label");
-        newStyle2.alignment = TextAnchor.MiddleCenter;
-
         GUILayout.BeginHorizontal(newStyle, GUILayout.Height(size));
         var rect = GUILayoutUtility.GetAspectRect(1, GUILayout.Width(size), GUILayout.Height(size));
         GUI.DrawTexture(rect, MarketIcons[1]);
@@ -572,9 +569,6 @@ public class GameGUI : MonoBehaviour {
         var newStyle = new GUIStyle("box");
         newStyle.padding = new RectOffset();
 
-        var newStyle2 = new GUIStyle("label");
-        newStyle2.alignment = TextAnchor.MiddleCenter;
-
         GUILayout.BeginHorizontal(newStyle, GUILayout.Height(size));
         var rect = GUILayoutUtility.GetAspectRect(1, GUILayout.Width(size), GUILayout.Height(size));
         // The ad-removal row uses icon key -1; the gold packs use keys 1 and up, and key 0 is the
@@ -591,10 +585,7 @@ public class GameGUI : MonoBehaviour {
         GUILayout.EndHorizontal();
         if (GUI.Button(GUILayoutUtility.GetLastRect(), string.Empty, GUIStyle.none))
         {
-            string sku = string.Empty;
-            sku = "noad";
-
-            IAPManager.Instance.PurchaseItem(sku, false, () =>
+            IAPManager.Instance.PurchaseItem("noad", false, () =>
             {
                 Settings.Instance.RemoveBanner();
             });
@@ -611,9 +602,6 @@ public class GameGUI : MonoBehaviour {
     {
         var newStyle = new GUIStyle("box");
         newStyle.padding = new RectOffset();
-
-        var newStyle2 = new GUIStyle("label");
-        newStyle2.alignment = TextAnchor.MiddleCenter;
 
         GUILayout.BeginHorizontal(newStyle, GUILayout.Height(size));
         var rect = GUILayoutUtility.GetAspectRect(1, GUILayout.Width(size), GUILayout.Height(size));
@@ -678,9 +666,9 @@ public class GameGUI : MonoBehaviour {
                 needShowMarket = true;
             }
         }
-        var museumRect = GUILayoutUtility.GetLastRect();
-        GUI.DrawTexture(museumRect, MarketIcons[0]);
-        GUIPlus.GUILabel(museumRect, Settings.Instance.Gold.ToString(), "center.H1");
+        var goldRect = GUILayoutUtility.GetLastRect();
+        GUI.DrawTexture(goldRect, MarketIcons[0]);
+        GUIPlus.GUILabel(goldRect, Settings.Instance.Gold.ToString(), "center.H1");
         GUILayout.Space(size * 0.1f);
         // Плюсик из вне
         if (GUILayout.Button(plusIcon, "menu_button.H1", GUILayout.Height(size), GUILayout.Width(size)))
@@ -722,23 +710,23 @@ public class GameGUI : MonoBehaviour {
         DrawShareStat();
         GUILayout.FlexibleSpace();
         // Button side is 10% of the smaller screen side, so it stays square in both orientations.
-        var CNB = Mathf.Min(Screen.width * 0.1f, Screen.height * 0.1f);
+        var buttonSize = Mathf.Min(Screen.width * 0.1f, Screen.height * 0.1f);
         GUILayout.FlexibleSpace();
         GUILayout.BeginHorizontal();
-        if (GUILayout.Button(string.Empty, "arrow_back", GUILayout.Height(CNB), GUILayout.Width(CNB)))
+        if (GUILayout.Button(string.Empty, "arrow_back", GUILayout.Height(buttonSize), GUILayout.Width(buttonSize)))
         {
             needShowStatistics = false;
         }
         if (!GPServicesHelper.Instance.IsNeedConnect())
         {
             GUILayout.Space(padding / 2);
-            if (GUILayout.Button(L._("leaderboard"), GUILayout.Height(CNB), GUILayout.ExpandWidth(true)))
+            if (GUILayout.Button(L._("leaderboard"), GUILayout.Height(buttonSize), GUILayout.ExpandWidth(true)))
             {
                 GPServicesHelper.Instance.ShowLeaderboards(string.Empty);
             }
 
             GUILayout.Space(padding / 2);
-            if (GUILayout.Button(L._("show_achievements"), GUILayout.Height(CNB), GUILayout.ExpandWidth(true)))
+            if (GUILayout.Button(L._("show_achievements"), GUILayout.Height(buttonSize), GUILayout.ExpandWidth(true)))
             {
                 GPServicesHelper.Instance.ShowAchievements();
             }
@@ -763,12 +751,12 @@ public class GameGUI : MonoBehaviour {
         foreach (int achieve in achive.Unlocked)
         {
             GUILayout.BeginHorizontal();
-            var rect3 = GUILayoutUtility.GetAspectRect(1, GUILayout.Width(imageSize));
+            var iconRect = GUILayoutUtility.GetAspectRect(1, GUILayout.Width(imageSize));
             if (AchievementIcons.ContainsKey(achieve))
             {
-                GUI.DrawTexture(rect3, AchievementIcons[achieve], ScaleMode.StretchToFill);
+                GUI.DrawTexture(iconRect, AchievementIcons[achieve], ScaleMode.StretchToFill);
             }
-            GUI.Label(rect3, string.Empty, "icon_frame");
+            GUI.Label(iconRect, string.Empty, "icon_frame");
             GUILayout.Space(imageSize * 0.1f);
             GUILayout.BeginVertical();
             GUILayout.Label(L._("achieve_" + achieve));
@@ -859,8 +847,8 @@ public class GameGUI : MonoBehaviour {
     /// </summary>
     private void DrawItemInfo(Rect position)
     {
-        Rect sortPosition = new Rect(position.x + position.width * (1f - slideInfo), position.y, position.width * slideInfo, position.height);
-        GUILayout.BeginArea(sortPosition);
+        Rect slidePosition = new Rect(position.x + position.width * (1f - slideInfo), position.y, position.width * slideInfo, position.height);
+        GUILayout.BeginArea(slidePosition);
         scrollItemInfo = GUILayout.BeginScrollView(scrollItemInfo, false, true, GUIStyle.none, GUI.skin.verticalScrollbar, GUILayout.Width(position.width));
         GUILayout.BeginVertical();
         GUILayout.Label(L._("building_" + showInfo.Id));
@@ -1092,8 +1080,7 @@ public class GameGUI : MonoBehaviour {
         GUILayout.EndHorizontal();
         GUILayout.FlexibleSpace();
         GUILayout.EndVertical();
-        Rect ultimatePosition;
-        ultimatePosition = new Rect();
+        Rect ultimatePosition = new Rect();
         // Splits half the screen width evenly among the buildings after padding; for example width
         // 1000, 10 buildings and padding 20 gives (500-200)/10 = 30.
         float ultSize = (Screen.width / 2 - engine.Buildings.Count * paddingX) / engine.Buildings.Count;
@@ -1103,15 +1090,15 @@ public class GameGUI : MonoBehaviour {
         {
             if (engine.IsUltimateActive(building))
             {
-                var rect3 = GUILayoutUtility.GetAspectRect(1, GUILayout.Width(ultSize));
-                GUI.DrawTexture(rect3, UpgradeIcons[engine.GetUltimateByBuildingId(building.Id).Id], ScaleMode.StretchToFill);
-                GUI.Label(rect3, string.Empty, "icon_frame");
+                var iconRect = GUILayoutUtility.GetAspectRect(1, GUILayout.Width(ultSize));
+                GUI.DrawTexture(iconRect, UpgradeIcons[engine.GetUltimateByBuildingId(building.Id).Id], ScaleMode.StretchToFill);
+                GUI.Label(iconRect, string.Empty, "icon_frame");
                 if (building.Id == 0)
                 {
                     // Places the label half an icon to the left and 0.7 of an icon above the icon
                     // of building 0, in screen coordinates.
-                    Vector2 screenPoint = GUIUtility.GUIToScreenPoint(new Vector2(rect3.x - rect3.width / 2f, rect3.y - rect3.height * 0.7f));
-                    ultimatePosition = new Rect(screenPoint.x, screenPoint.y, rect3.width * 2f, rect3.height);
+                    Vector2 screenPoint = GUIUtility.GUIToScreenPoint(new Vector2(iconRect.x - iconRect.width / 2f, iconRect.y - iconRect.height * 0.7f));
+                    ultimatePosition = new Rect(screenPoint.x, screenPoint.y, iconRect.width * 2f, iconRect.height);
                 }
                 GUILayout.Space(paddingX);
             }
@@ -1147,9 +1134,9 @@ public class GameGUI : MonoBehaviour {
     /// <param name="item"></param>
     void DrawItem(BuildingClass item, Rect panelPosition)
     {
-        // 600 is the count cap; at the cap the price is hidden and the row cannot be bought, and
-        // enough is forced to true so the row is not tinted.
-        bool limit = item.Count == 600;
+        // At the count cap the price is hidden and the row cannot be bought, and enough is forced
+        // to true so the row is not tinted.
+        bool limit = item.Count == Engine.MAX_BUILDING_COUNT;
         bool enough = engine.Score >= item.CurrentPrice || limit;
         float spacing = panelPosition.height * 0.01f;
         // Each row's height is the panel height split evenly among the buildings after spacing.
@@ -1158,32 +1145,32 @@ public class GameGUI : MonoBehaviour {
         // draw bg
         GUI.BeginGroup(item.Position);
         GUI.color = new Color(0.6f, 0.6f, 0.6f, 0.7f);
-        float jaw = h * BuildingBg[item.Id].width / BuildingBg[item.Id].height;
-        GUI.DrawTexture(new Rect(item.Position.width / 2f - jaw / 2f, 0, jaw, h), BuildingBg[item.Id], ScaleMode.ScaleToFit);
+        float bgWidth = h * BuildingBg[item.Id].width / BuildingBg[item.Id].height;
+        GUI.DrawTexture(new Rect(item.Position.width / 2f - bgWidth / 2f, 0, bgWidth, h), BuildingBg[item.Id], ScaleMode.ScaleToFit);
         GUI.EndGroup();
 
         // draw junk items
-        float jk = 16;
+        float junkPieces = 16;
         // Buildings 4, 5 and 8 divide the junk strip into 8 pieces instead of 16.
-        if (new int[] {4, 5, 8}.Contains(item.Id)) jk = 8;
+        if (new int[] {4, 5, 8}.Contains(item.Id)) junkPieces = 8;
 
-        float jS = h / BuildingJunk[item.Id].height;
-        float jsize = jS * BuildingJunk[item.Id].width / jk;
-        int mC = Mathf.RoundToInt(item.Position.width / jsize);
-        // Junk fills in step by step up to 100 of a building; for example 50 buildings with mC =
-        // 20 shows 10 pieces.
-        int count = (int)(Mathf.Clamp01(item.Count / 100f) * mC);
+        float junkScale = h / BuildingJunk[item.Id].height;
+        float junkSize = junkScale * BuildingJunk[item.Id].width / junkPieces;
+        int maxPieces = Mathf.RoundToInt(item.Position.width / junkSize);
+        // Junk fills in step by step up to 100 of a building; for example 50 buildings with
+        // maxPieces = 20 shows 10 pieces.
+        int count = (int)(Mathf.Clamp01(item.Count / 100f) * maxPieces);
 
         // The group clips the full-length strip to the number of pieces to show.
-        GUI.BeginGroup(new Rect(item.Position.x, item.Position.y, jsize * count, h));
-        GUI.DrawTexture(new Rect(0, 0, BuildingJunk[item.Id].width * jS, h), BuildingJunk[item.Id], ScaleMode.StretchToFill);
+        GUI.BeginGroup(new Rect(item.Position.x, item.Position.y, junkSize * count, h));
+        GUI.DrawTexture(new Rect(0, 0, BuildingJunk[item.Id].width * junkScale, h), BuildingJunk[item.Id], ScaleMode.StretchToFill);
         GUI.EndGroup();
         GUI.color = Color.white;
 
         GUILayout.BeginHorizontal(GUILayout.Height(h));
-        var rect3 = GUILayoutUtility.GetAspectRect(1, GUILayout.Width(h));
-        GUI.DrawTexture(rect3, BuildingIcons[item.Id], ScaleMode.StretchToFill);
-        GUI.Label(rect3, string.Empty, "icon_frame");
+        var iconRect = GUILayoutUtility.GetAspectRect(1, GUILayout.Width(h));
+        GUI.DrawTexture(iconRect, BuildingIcons[item.Id], ScaleMode.StretchToFill);
+        GUI.Label(iconRect, string.Empty, "icon_frame");
         var textStyle = new GUIStyle();
         int textPadding = (int)(h * 0.1f);
         textStyle.padding = new RectOffset(textPadding, textPadding, 0, 0);
