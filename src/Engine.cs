@@ -191,7 +191,7 @@ public class Engine
         {
             PremTimeElapsed = 0;
         }
-        PremTimeElapsed += 60;
+        PremTimeElapsed += Settings.GOLD_BONUS_DURATION;
     }
     /// <summary>
     /// Building achievements are rechecked only on rewrite. The flag is always reset afterwards so

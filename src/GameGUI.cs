@@ -655,7 +655,7 @@ public class GameGUI : MonoBehaviour {
         if (GUILayout.Button(string.Empty, "menu_button.H1", GUILayout.Height(size), GUILayout.Width(size)))
         {
             // Spends one gold on premium time; with no gold, the market opens instead.
-            if (Settings.Instance.Gold >= 1)
+            if (Settings.Instance.Gold >= Settings.GOLD_BONUS_COST)
             {
                 engine.AddPremiumTime();
                 Settings.Instance.Gold--;
