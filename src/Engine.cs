@@ -251,17 +251,17 @@ public class Engine
                 this.Buildings[item.ApplyToBuildingId].Count += 2;
                 if (this.Buildings[item.ApplyToBuildingId].Count > MAX_BUILDING_COUNT)
                     this.Buildings[item.ApplyToBuildingId].Count = MAX_BUILDING_COUNT;
-                var helpId = UnityEngine.Random.Range(0, this.Buildings.Count);
-                if (this.Buildings[helpId].Count > 0)
-                    this.Buildings[helpId].Count--;
-                CalcBuildingSPS(this.Buildings[helpId]);
-                CalcTotalCost(this.Buildings[helpId]);
+                var randomId = UnityEngine.Random.Range(0, this.Buildings.Count);
+                if (this.Buildings[randomId].Count > 0)
+                    this.Buildings[randomId].Count--;
+                CalcBuildingSPS(this.Buildings[randomId]);
+                CalcTotalCost(this.Buildings[randomId]);
             }
             if (item.ApplyToBuildingId == 3)
             {
                 // Removes one building 2 per 50 of building 3, with integer division; for example
                 // 120 gives 2. The result is floored at zero.
-                var removal = (ulong)(this.Buildings[item.ApplyToBuildingId].Count / 50);
+                var removal = this.Buildings[item.ApplyToBuildingId].Count / 50;
                 if (this.Buildings[2].Count >= removal)
                     this.Buildings[2].Count -= removal;
                 else this.Buildings[2].Count = 0;
@@ -352,17 +352,17 @@ public class Engine
             return;
         if (this.releaseUpgrades.Contains(up))
             return;
-        bool checker = true;
+        bool termsMet = true;
         foreach (var item in up.Terms)
         {
             // Every term (building id, required count) must be met; a single shortfall keeps the
             // upgrade from opening.
             if (this.Buildings[item.Key].Count < (ulong)item.Value)
             {
-                checker = false;
+                termsMet = false;
             }
         }
-        if (checker)
+        if (termsMet)
         {
             up.Status = UpgradeStatus.Opened;
         }
@@ -649,10 +649,7 @@ public class Engine
         double total = 0;
         for (ulong i = 0; i < item.Count; i++)
         {
-            const double r= 0.13952147684;
-            double b = item.BasePrice;
-            ulong x = i;
-            total += b*Math.Exp(x*r);
+            total += basePrice * Math.Exp(i * formulaVar);
         }
         item.TotalCost = total;
     }
@@ -662,11 +659,11 @@ public class Engine
     /// </summary>
     private void IsItemHaveUpgrade(BuildingClass item)
     {
-        foreach (var item2 in item.Upgrades)
+        foreach (var up in item.Upgrades)
         {
-            if (item2.Status != UpgradeStatus.Opened)
+            if (up.Status != UpgradeStatus.Opened)
                 continue;
-            if(item2.Price<= Score && !this.ultimateUpgrades.Contains(item2) && !this.releaseUpgrades.Contains(item2)
+            if(up.Price<= Score && !this.ultimateUpgrades.Contains(up) && !this.releaseUpgrades.Contains(up)
                 )
             {
                 item.IsHaveUpgrade = true;
