@@ -15,24 +15,23 @@ public class GUIPlus
 			sizes.Add(string.Empty);
 			for (int i = 1; i < 16; i++)
 			{
-				int num2 = i * 3;
-				sizes.Add(L._("numeral_" + num2, new object[0]));
+				sizes.Add(L._("numeral_" + i * 3));
 			}
 		}
 		
-		double num = Math.Log10(val);
-		if (num <= 6.0)
+		double exponent = Math.Log10(val);
+		if (exponent <= 6.0)
 		{
 			return string.Format("{0:0}", val);
 		}
 		
-		int num3 = (int)(num / 3.0);
-		double digit = val / Math.Pow(1000.0, num3);
-		if (num3 > 15)
+		int thousands = (int)(exponent / 3.0);
+		double digit = val / Math.Pow(1000.0, thousands);
+		if (thousands > 15)
         {
-            return string.Format("{0:0.00} * 10^{1}", digit, num3 * 3);
+            return string.Format("{0:0.00} * 10^{1}", digit, thousands * 3);
         }
-		return string.Format("{0:0.00} {1}", digit, sizes[num3]);
+		return string.Format("{0:0.00} {1}", digit, sizes[thousands]);
 	}
 
 	#region GUI Shortcuts
@@ -96,11 +95,6 @@ public class GUIPlus
 
 	public static void Label(string text, GUIStyle style, params GUILayoutOption[] opts)
 	{
-        GUIStyle guistyle = new GUIStyle(style);
-        Color byreash = style.normal.textColor;
-        guistyle.normal.textColor = new Color(1 - byreash.r, 1 - byreash.g, 1 - byreash.b, 1);
-
-        float offset = 1;
         Rect label = GUILayoutUtility.GetRect(new GUIContent(text), style, opts);
         // draw the text itself
         GUI.Label(label, text, style);
@@ -109,8 +103,8 @@ public class GUIPlus
 	public static void GUILabel(Rect pos, string text, GUIStyle style)
 	{
         GUIStyle guistyle = new GUIStyle(style);
-        Color byreash = style.normal.textColor;
-        guistyle.normal.textColor = new Color(1 - byreash.r, 1 - byreash.g, 1 - byreash.b, 1);
+        Color color = style.normal.textColor;
+        guistyle.normal.textColor = new Color(1 - color.r, 1 - color.g, 1 - color.b, 1);
 
         float offset = 1;
         GUI.Label(new Rect(pos.x - offset, pos.y - offset, pos.width, pos.height), text, guistyle);
