@@ -71,7 +71,7 @@ internal class GPServicesHelper
 	public void ReportScore (string key, int value)
 	{
 		if (PlayGameServices.isSignedIn ()) {
-			PlayGameServices.submitScore (key, (long)value);
+			PlayGameServices.submitScore (key, value);
 		}
 	}
 }

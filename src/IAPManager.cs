@@ -35,7 +35,7 @@ public class IAPManager
 	{
 		if (name == (packetNameIos + "full") && !Settings.Instance.HideBanner)
 		{
-			MainMenu.messageText = L._("full_restored", new object[0]);
+			MainMenu.messageText = L._("full_restored");
 			Settings.Instance.RemoveBanner();
 		}
 		isWaitResult = false;

@@ -11,11 +11,11 @@ public class PluginManager : MonoBehaviour
     {
     if(PluginManager.Instance)
       return;
-    GameObject playGameServicesListenerObject = new GameObject("PluginManager");
-    DontDestroyOnLoad(playGameServicesListenerObject);
-    PluginManager.Instance = playGameServicesListenerObject.AddComponent<PluginManager>();
+    GameObject managerObject = new GameObject("PluginManager");
+    DontDestroyOnLoad(managerObject);
+    PluginManager.Instance = managerObject.AddComponent<PluginManager>();
 
-    playGameServicesListenerObject.AddComponent<PromoBanner>();
+    managerObject.AddComponent<PromoBanner>();
 
     IAPManager.Init();
     PlayGameServices.authenticate ();
@@ -34,7 +34,7 @@ public class PluginManager : MonoBehaviour
         showAd = true;
         IAPManager.Instance.isWaitResult = true;
         Vungle.playAd();
-        StartCoroutine((IEnumerator) IAPManager.Instance.BuyingProgress());
+        StartCoroutine(IAPManager.Instance.BuyingProgress());
     }
 
 	/// <summary>
