@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class SoundManager {
 	private static SoundManager inst;
 
-	private bool e;
+	private bool enabled;
 
 	Dictionary<string, AudioClip> clips;
 	Dictionary<string, AudioSource> sources;
@@ -27,17 +27,17 @@ public class SoundManager {
 
 	public bool Enabled {
 		get {
-			return e;
+			return enabled;
 		}
 		set {
 			// Writes PlayerPrefs only when the value actually changes, so the per-frame toggle
 			// assignment in the menu does not save every frame.
-			if (e != value) {
+			if (enabled != value) {
 				PlayerPrefs.SetInt("sound", value ? 1 : 0);
 				PlayerPrefs.Save();
 			}
 
-			e = value;
+			enabled = value;
 		}
 	}
 
